@@ -1,5 +1,8 @@
 using System;
 
+// Applied here, so the attribute below reaches the runtime for the game's assembly.
+[assembly: System.Runtime.CompilerServices.IgnoresAccessChecksTo("Assembly-CSharp")]
+
 namespace System.Runtime.CompilerServices
 {
     /// <summary>

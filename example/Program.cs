@@ -1,5 +1,21 @@
-// The start: the stand-in BepInEx loads the plugin from the built DLL, as in the game.
+// The start: the stand-in BepInEx loads the plugin from the built DLL, as in the game, and one
+// short round is played in the stand-in game.
 using System;
 using System.IO;
 
 BepInEx.PluginLoader.Load(Path.Combine(AppContext.BaseDirectory, "DynamiteUpgrades.dll"));
+
+// A player on island 3 with $100 holds a stick of dynamite at the bullet upgrade counter.
+var player = new Player { SteamName = "Player" };
+Player.LocalPlayer = player;
+Server.Instance = new Server();
+OnlineIslandManager.Instance = new OnlineIslandManager();
+OnlineIslandManager.CurIsland = 2;
+MoneyManager.Balance[Currency.Dollar] = 100;
+var stick = new Explosive { name = "Dynamite" };
+player.PickUp(stick);
+var counter = new BulletPurchasable();
+counter.Hover();
+counter.Interact(player);
+Console.WriteLine($"Money left: ${MoneyManager.Balance[Currency.Dollar]}; stick weight {stick._syncedRandomWeight.Value} is {stick.GetName()}");
+counter.Hover();

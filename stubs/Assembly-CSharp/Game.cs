@@ -1,6 +1,21 @@
 // Stand-in for the game's assembly: the items, counters, players, server and managers that the
 // mod reaches, on one machine that is both the server and the only observer.
+using System;
+using System.Collections.Generic;
 using UnityEngine;
+
+/// <summary>
+/// The hover panel and the interaction cues: it prints what it shows and keeps the last text.
+/// </summary>
+public static class Panel
+{
+    public static string Shown = "";
+    public static void Show(string text)
+    {
+        Shown = text;
+        Console.WriteLine(text);
+    }
+}
 
 /// <summary>
 /// A value the server writes and every peer reads.
@@ -14,7 +29,10 @@ public enum Currency { Dollar, Euro }
 
 public class Item : MonoBehaviour
 {
-    public SyncVar<float> _syncedRandomWeight = new SyncVar<float>();
+    /// <summary>
+    /// Every item starts at weight 1, which is normal dynamite.
+    /// </summary>
+    public SyncVar<float> _syncedRandomWeight = new SyncVar<float> { Value = 1f };
     public Currency _currency;
     public Player SyncedHolder;
     public string GetName() => name;
@@ -44,7 +62,7 @@ public class ExplosionManager : MonoBehaviour
 
 public class Interactable : MonoBehaviour
 {
-    public virtual void Interact(Player player) { }
+    public virtual void Interact(Player player) => Panel.Show("*click*");
 }
 
 public class Purchasable : Interactable
@@ -53,15 +71,35 @@ public class Purchasable : Interactable
     public bool _isHovering, _isFree, _customCanBuy;
     public int _customCost;
     public Currency _customCurrency;
-    public virtual void Hover() { }
-    public void CantBuyEffects() { }
+    public virtual void Hover()
+    {
+        // The panel is drawn once when hovering starts, not every frame.
+        if (_isHovering) return;
+        Panel.Show(_hoverString + "\n" + _fullDescription);
+        _isHovering = true;
+    }
+    public void CantBuyEffects() => Panel.Show("Can't buy");
 }
 
 public class BulletPurchasable : Purchasable
 {
     public bool _forArrows;
-    public override void Hover() => base.Hover();
-    public override void Interact(Player player) => base.Interact(player);
+    public const int Price = 20;
+    string Kind => _forArrows ? "Arrows" : "Bullets";
+    public override void Hover()
+    {
+        _upgrade = "Upgrade " + Kind;
+        _fullDescription = Kind + " hit harder";
+        _hoverString = _upgrade + " $" + Price + "\n" + SpriteManager.GetPickUpInput();
+        base.Hover();
+    }
+    public override void Interact(Player player)
+    {
+        base.Interact(player);
+        if (!MoneyManager.CanAfford(Price, Currency.Dollar)) { CantBuyEffects(); return; }
+        MoneyManager.RemoveMoney(Price, player, Currency.Dollar);
+        Panel.Show(Kind + " upgraded");
+    }
 }
 
 public class Player : MonoBehaviour
@@ -71,6 +109,11 @@ public class Player : MonoBehaviour
     public Inventory Inventory = new Inventory();
     public bool IsDeinitializing;
     public string SteamName = "";
+    public void PickUp(Item item)
+    {
+        Holding.HeldItem = item;
+        item.SyncedHolder = this;
+    }
 }
 
 public class PlayerHolding : MonoBehaviour
@@ -93,19 +136,34 @@ public class InventorySlot : MonoBehaviour
 public class Server : MonoBehaviour
 {
     public static Server Instance;
-    public void BuyBait(Player player, byte baitId, int cost) { }
-    public void RpcLogic___BuyBait_3360(Player player, byte baitId, int cost) { }
+    /// <summary>
+    /// The network runs the logic method on the server, which is this machine.
+    /// </summary>
+    public void BuyBait(Player player, byte baitId, int cost) => RpcLogic___BuyBait_3360(player, baitId, cost);
+    public void RpcLogic___BuyBait_3360(Player player, byte baitId, int cost)
+    {
+        MoneyManager.RemoveMoney(cost, player, Currency.Dollar);
+        Console.WriteLine($"{player.SteamName} bought bait {baitId} for ${cost}");
+    }
 }
 
 public static class MoneyManager
 {
-    public static bool CanAfford(int amount, Currency currency) => false;
-    public static void RemoveMoney(int amount, Player player, Currency currency) { }
+    public static readonly Dictionary<Currency, int> Balance = new Dictionary<Currency, int>
+    {
+        [Currency.Dollar] = 0,
+        [Currency.Euro] = 0,
+    };
+    public static bool CanAfford(int amount, Currency currency) => Balance[currency] >= amount;
+    public static void RemoveMoney(int amount, Player player, Currency currency) => Balance[currency] -= amount;
 }
 
 public static class SpriteManager
 {
-    public static string GetPickUpInput() => "";
+    /// <summary>
+    /// The prompt for the pick-up key.
+    /// </summary>
+    public static string GetPickUpInput() => "[E]";
 }
 
 public static class SaveManager

@@ -19,3 +19,7 @@ counter.Hover();
 counter.Interact(player);
 Console.WriteLine($"Money left: ${MoneyManager.Balance[Currency.Dollar]}; stick weight {stick._syncedRandomWeight.Value} is {stick.GetName()}");
 counter.Hover();
+
+// The stick goes off: the server applies the blast, and this machine, as an observer, plays its effects.
+ExplosionManager.Instance = new ExplosionManager();
+stick.Explode();

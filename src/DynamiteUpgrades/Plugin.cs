@@ -162,7 +162,7 @@ namespace DynamiteUpgrades
             info._itemForce *= t.Force.Value;
             info._boatForce *= t.Force.Value;
             info._playerForce *= t.Force.Value;
-            // Fish counts are rounded separately: a range of 1 to 3 with x2.5 becomes 3 to 8,
+            // Fish counts are rounded separately: a range of 1 to 3 with x2.5 becomes 2 to 8,
             // since 2.5 rounds to 2 and 7.5 to 8.
             info._underwaterFishMinMax = new Vector2Int(
                 Mathf.RoundToInt(info._underwaterFishMinMax.x * t.Fish.Value),

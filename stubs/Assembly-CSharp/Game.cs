@@ -41,8 +41,20 @@ public class Item : MonoBehaviour
 
 public class Explosive : Item
 {
+    /// <summary>
+    /// A stick's stock blast.
+    /// </summary>
+    public ExplosionInfo _explosionInfo = new ExplosionInfo
+    {
+        _damage = 30, damageRadius = 4f, _forceRadius = 6f, _itemForce = 10f, _boatForce = 20f, _playerForce = 15f,
+        _underwaterFishMinMax = new Vector2Int(1, 3), _screenShakeAmount = 1f,
+    };
     public Renderer[] _renderers = new Renderer[0];
     public void Update() { }
+    /// <summary>
+    /// Going off is the server's call.
+    /// </summary>
+    public void Explode() => ExplosionManager.Instance.ServerExplode(this, _explosionInfo);
 }
 
 public class ExplosionInfo
@@ -55,9 +67,37 @@ public class ExplosionInfo
 
 public class ExplosionManager : MonoBehaviour
 {
-    public void ServerExplode(Item item, ExplosionInfo info) { }
-    public void ExplodeEffects(ExplosionInfo info) { }
-    public void RpcLogic___ObserverExplode_2290(Item item) { }
+    public static ExplosionManager Instance;
+    /// <summary>
+    /// The last blast that the server applied, and the last effects played.
+    /// </summary>
+    public ExplosionInfo Applied, Played;
+
+    public void ServerExplode(Item item, ExplosionInfo info)
+    {
+        if (info.HasExploded) return;
+        info.HasExploded = true;
+        Applied = info;
+        Console.WriteLine($"Blast: damage {info._damage}, radius {info.damageRadius}, force radius {info._forceRadius}, " +
+            $"forces {info._itemForce}/{info._boatForce}/{info._playerForce}, " +
+            $"fish {info._underwaterFishMinMax.x}-{info._underwaterFishMinMax.y}, shake {info._screenShakeAmount}");
+        // The observers RPC; this machine is the only observer.
+        RpcLogic___ObserverExplode_2290(item);
+    }
+
+    public void ExplodeEffects(ExplosionInfo info)
+    {
+        Played = info;
+        Console.WriteLine($"Effects: radius {info.damageRadius}, shake {info._screenShakeAmount}");
+    }
+
+    /// <summary>
+    /// Observers play the effects with their own stock info for the item, not the server's numbers.
+    /// </summary>
+    public void RpcLogic___ObserverExplode_2290(Item item)
+    {
+        if (item is Explosive explosive) ExplodeEffects(explosive._explosionInfo);
+    }
 }
 
 public class Interactable : MonoBehaviour

@@ -12,13 +12,19 @@ Server.Instance = new Server();
 OnlineIslandManager.Instance = new OnlineIslandManager();
 OnlineIslandManager.CurIsland = 2;
 MoneyManager.Balance[Currency.Dollar] = 100;
-var stick = new Explosive { name = "Dynamite" };
+var stick = new Explosive();
 player.PickUp(stick);
 var counter = new BulletPurchasable();
 counter.Hover();
 counter.Interact(player);
 Console.WriteLine($"Money left: ${MoneyManager.Balance[Currency.Dollar]}; stick weight {stick._syncedRandomWeight.Value} is {stick.GetName()}");
 counter.Hover();
+
+// The game is saved, and loading it brings the upgraded stick back in a new stick.
+var saved = SaveManager.ItemToSavedItem(stick);
+var loaded = new Explosive();
+loaded.LoadFromSave(saved);
+Console.WriteLine($"Saved weight {saved.Weight}; loaded as {loaded.GetName()}");
 
 // The stick goes off: the server applies the blast, and this machine, as an observer, plays its effects.
 ExplosionManager.Instance = new ExplosionManager();

@@ -35,12 +35,20 @@ public class Item : MonoBehaviour
     public SyncVar<float> _syncedRandomWeight = new SyncVar<float> { Value = 1f };
     public Currency _currency;
     public Player SyncedHolder;
+    /// <summary>
+    /// The item's own weight, which the save keeps.
+    /// </summary>
+    public float _weight = 1f;
     public string GetName() => name;
-    public void LoadFromSave(SavedItem savedItem) { }
+    /// <summary>
+    /// The save holds no synced random weight, so a loaded item starts with a new one's.
+    /// </summary>
+    public void LoadFromSave(SavedItem savedItem) { _weight = savedItem.Weight; }
 }
 
 public class Explosive : Item
 {
+    public Explosive() { name = "Dynamite"; }
     /// <summary>
     /// A stick's stock blast.
     /// </summary>
@@ -208,7 +216,7 @@ public static class SpriteManager
 
 public static class SaveManager
 {
-    public static SavedItem ItemToSavedItem(Item item) => new SavedItem();
+    public static SavedItem ItemToSavedItem(Item item) => new SavedItem { Weight = item._weight };
 }
 
 public class SavedItem

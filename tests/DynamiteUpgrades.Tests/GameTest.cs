@@ -26,7 +26,7 @@ namespace DynamiteUpgrades.Tests
         }
 
         protected readonly Player Player = new Player { SteamName = "Tester" };
-        protected readonly Explosive Stick = new Explosive { name = "Dynamite" };
+        protected readonly Explosive Stick = new Explosive();
         protected readonly BulletPurchasable Counter = new BulletPurchasable();
 
         protected GameTest()

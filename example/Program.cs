@@ -2,6 +2,7 @@
 // short round is played in the stand-in game.
 using System;
 using System.IO;
+using UnityEngine;
 
 BepInEx.PluginLoader.Load(Path.Combine(AppContext.BaseDirectory, "DynamiteUpgrades.dll"));
 
@@ -19,6 +20,17 @@ counter.Hover();
 counter.Interact(player);
 Console.WriteLine($"Money left: ${MoneyManager.Balance[Currency.Dollar]}; stick weight {stick._syncedRandomWeight.Value} is {stick.GetName()}");
 counter.Hover();
+
+// The engine's next frame runs the stick's Update, which gives it the tier's color.
+void PrintMainTexture(string when)
+{
+    var texture = (Texture2D)stick._renderers[0].materials[0].GetTexture("_MainTex");
+    var red = texture.GetPixels32()[0];
+    Console.WriteLine($"{when}: main texture {texture.name}, red pixel ({red.r}, {red.g}, {red.b}, {red.a})");
+}
+PrintMainTexture("Before the frame");
+stick.Update();
+PrintMainTexture("After the frame");
 
 // The game is saved, and loading it brings the upgraded stick back in a new stick.
 var saved = SaveManager.ItemToSavedItem(stick);

@@ -57,7 +57,35 @@ public class Explosive : Item
         _damage = 30, damageRadius = 4f, _forceRadius = 6f, _itemForce = 10f, _boatForce = 20f, _playerForce = 15f,
         _underwaterFishMinMax = new Vector2Int(1, 3), _screenShakeAmount = 1f,
     };
-    public Renderer[] _renderers = new Renderer[0];
+    /// <summary>
+    /// The stick's model: a red body with a white label, a grey fuse and a half see-through
+    /// shadow, with its normal map. Sticks share the textures; each renderer has its own material.
+    /// </summary>
+    public Renderer[] _renderers = { Model() };
+    static readonly Shader Lit = new Shader("Standard", ("_Color", ShaderPropertyType.Color),
+        ("_MainTex", ShaderPropertyType.Texture), ("_BumpMap", ShaderPropertyType.Texture));
+    static readonly Texture2D Body = Paint("Dynamite_Albedo", new Color32(200, 30, 30, 255),
+        new Color32(255, 255, 255, 255), new Color32(128, 128, 128, 255), new Color32(150, 20, 20, 128));
+    static readonly Texture2D Normals = Paint("Dynamite_Normal", new Color32(128, 128, 255, 255), new Color32(140, 128, 250, 255));
+
+    public static Renderer Model()
+    {
+        var material = new Material(Lit);
+        material.SetTexture("_MainTex", Body);
+        material.SetTexture("_BumpMap", Normals);
+        return new Renderer { materials = new[] { material } };
+    }
+
+    static Texture2D Paint(string name, params Color32[] pixels)
+    {
+        var texture = new Texture2D(2, pixels.Length / 2, TextureFormat.RGBA32, true, false) { name = name };
+        texture.SetPixels32(pixels);
+        return texture;
+    }
+
+    /// <summary>
+    /// The engine calls it every frame.
+    /// </summary>
     public void Update() { }
     /// <summary>
     /// Going off is the server's call.
@@ -171,14 +199,17 @@ public class PlayerHolding : MonoBehaviour
 
 public class Inventory : MonoBehaviour
 {
-    public InventorySlot[] _itemSlots = new InventorySlot[0];
+    public InventorySlot[] _itemSlots = { new InventorySlot(), new InventorySlot() };
 }
 
 public class InventorySlot : MonoBehaviour
 {
-    public Renderer _renderer;
+    /// <summary>
+    /// Draws the item that the slot shows; the stand-in game has only the dynamite model.
+    /// </summary>
+    public Renderer _renderer = Explosive.Model();
     public Item Item;
-    public void ApplySkin(Item item) { }
+    public void ApplySkin(Item item) { Item = item; }
 }
 
 public class Server : MonoBehaviour

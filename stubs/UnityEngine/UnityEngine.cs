@@ -33,10 +33,32 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color(Color32 c) => new Color();
-        public static implicit operator Color32(Color c) => new Color32();
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V) { H = S = V = 0; }
-        public static Color HSVToRGB(float H, float S, float V) => new Color();
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+        public static implicit operator Color32(Color c) => new Color32(To255(c.r), To255(c.g), To255(c.b), To255(c.a));
+        static byte To255(float f) => (byte)Math.Round(Math.Max(0f, Math.Min(1f, f)) * 255f);
+
+        /// <summary>
+        /// Hue, saturation and value in 0..1.
+        /// </summary>
+        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        {
+            float r = rgbColor.r, g = rgbColor.g, b = rgbColor.b;
+            float max = Math.Max(r, Math.Max(g, b)), delta = max - Math.Min(r, Math.Min(g, b));
+            V = max;
+            S = max > 0f ? delta / max : 0f;
+            if (delta == 0f) H = 0f;
+            else if (max == r) H = ((g - b) / delta + 6f) % 6f / 6f;
+            else if (max == g) H = ((b - r) / delta + 2f) / 6f;
+            else H = ((r - g) / delta + 4f) / 6f;
+        }
+
+        public static Color HSVToRGB(float H, float S, float V)
+        {
+            float h = H * 6f % 6f, f = h - (int)h;
+            float p = V * (1f - S), q = V * (1f - S * f), t = V * (1f - S * (1f - f));
+            var (r, g, b) = new[] { (V, t, p), (q, V, p), (p, V, t), (p, q, V), (t, p, V), (V, p, q) }[(int)h];
+            return new Color(r, g, b);
+        }
     }
 
     public struct Color32
@@ -80,14 +102,38 @@ namespace UnityEngine
         public int width, height, anisoLevel, mipmapCount = 1;
         public FilterMode filterMode;
         public TextureWrapMode wrapMode;
+        /// <summary>
+        /// Row by row, as the graphics card would hold them.
+        /// </summary>
+        internal Color32[] pixels = new Color32[0];
     }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
-        public Color32[] GetPixels32() => new Color32[0];
-        public void SetPixels32(Color32[] colors) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color32[width * height];
+            mipmapCount = mipChain ? 1 + (int)Math.Log(Math.Max(width, height), 2) : 1;
+        }
+
+        /// <summary>
+        /// Copies the source rectangle of RenderTexture.active to destX, destY.
+        /// </summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+            var from = RenderTexture.active;
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++)
+                    pixels[(destY + y) * width + destX + x] = from.pixels[((int)source.y + y) * from.width + (int)source.x + x];
+        }
+
+        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
+        public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
+        /// <summary>
+        /// Nothing is uploaded, as nothing is drawn.
+        /// </summary>
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
     }
 
@@ -95,27 +141,44 @@ namespace UnityEngine
     {
         public static RenderTexture active;
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format,
-            RenderTextureReadWrite readWrite) => new RenderTexture();
+            RenderTextureReadWrite readWrite) =>
+            new RenderTexture { width = width, height = height, pixels = new Color32[width * height] };
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest) => Array.Copy(source.pixels, dest.pixels, dest.pixels.Length);
     }
 
     public class Shader : Object
     {
-        public int GetPropertyCount() => 0;
-        public string GetPropertyName(int propertyIndex) => "";
-        public ShaderPropertyType GetPropertyType(int propertyIndex) => ShaderPropertyType.Texture;
+        readonly (string name, ShaderPropertyType type)[] properties;
+        public Shader(string name, params (string, ShaderPropertyType)[] properties)
+        {
+            this.name = name;
+            this.properties = properties;
+        }
+        public int GetPropertyCount() => properties.Length;
+        public string GetPropertyName(int propertyIndex) => properties[propertyIndex].name;
+        public ShaderPropertyType GetPropertyType(int propertyIndex) => properties[propertyIndex].type;
     }
 
     public class Material : Object
     {
         public Shader shader;
-        public string[] GetTexturePropertyNames() => new string[0];
-        public Texture GetTexture(string name) => null;
-        public void SetTexture(string name, Texture value) { }
+        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        /// <summary>
+        /// The material has a texture slot for each texture property of its shader.
+        /// </summary>
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+            for (int i = 0; i < shader.GetPropertyCount(); i++)
+                if (shader.GetPropertyType(i) == ShaderPropertyType.Texture) textures[shader.GetPropertyName(i)] = null;
+        }
+        public string[] GetTexturePropertyNames() => textures.Keys.ToArray();
+        public Texture GetTexture(string name) => textures.TryGetValue(name, out var texture) ? texture : null;
+        public void SetTexture(string name, Texture value) { textures[name] = value; }
     }
 }

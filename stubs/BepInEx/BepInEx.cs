@@ -47,17 +47,14 @@ namespace BepInEx
         /// Creates each [BepInPlugin] class of the plugin DLL and runs its Awake, as Unity does when
         /// the component is added.
         /// </summary>
-        public static List<BaseUnityPlugin> Load(string path)
+        public static void Load(string path)
         {
-            var plugins = new List<BaseUnityPlugin>();
             foreach (var type in Assembly.LoadFrom(path).GetTypes())
             {
                 if (!type.IsDefined(typeof(BepInPlugin), false)) continue;
                 var plugin = (BaseUnityPlugin)Activator.CreateInstance(type);
                 type.GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(plugin, null);
-                plugins.Add(plugin);
             }
-            return plugins;
         }
     }
 }

@@ -108,9 +108,8 @@ namespace DynamiteUpgrades
         public static void ServerSet(Item item, int tier) { item._syncedRandomWeight.Value = Encode(tier); }
         public static (int cost, Currency currency) CostFor(Item item, int tier)
         {
-            var t = Plugin.Tiers[tier];
             // A negative configured cost is clamped to 0; the currency is the stick's own.
-            return (Mathf.Max(0, t.Cost.Value), item._currency);
+            return (Mathf.Max(0, Plugin.Tiers[tier].Cost.Value), item._currency);
         }
 
         public static bool TryGetHeld(Player player, out Explosive dynamite)
@@ -252,10 +251,9 @@ namespace DynamiteUpgrades
     {
         static bool Prefix(BulletPurchasable __instance)
         {
-            var player = Player.LocalPlayer;
             // Returning true lets the stock hover run for arrow counters and when no dynamite is
             // held.
-            if (__instance._forArrows || !DynamiteTier.TryGetHeld(player, out var dynamite))
+            if (__instance._forArrows || !DynamiteTier.TryGetHeld(Player.LocalPlayer, out var dynamite))
                 return true;
             int tier = DynamiteTier.Get(dynamite);
             string locked = "";

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
@@ -142,13 +145,13 @@ namespace DynamiteUpgrades
         /// MemberwiseClone gives a shallow copy, so the original info keeps its stock numbers for
         /// unupgraded sticks.
         /// </summary>
-        static readonly System.Reflection.MethodInfo Clone =
+        static readonly MethodInfo Clone =
             AccessTools.Method(typeof(object), "MemberwiseClone");
         /// <summary>
         /// Weak keys let scaled copies be collected once the game drops them.
         /// </summary>
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ExplosionInfo, object> Scaled =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<ExplosionInfo, object>();
+        static readonly ConditionalWeakTable<ExplosionInfo, object> Scaled =
+            new ConditionalWeakTable<ExplosionInfo, object>();
         public static bool IsScaled(ExplosionInfo info) => Scaled.TryGetValue(info, out _);
         public static ExplosionInfo Scale(ExplosionInfo src, int tier)
         {
@@ -205,7 +208,7 @@ namespace DynamiteUpgrades
         /// The RPC logic method has a generated name, so it is matched by prefix; the first match
         /// is patched.
         /// </summary>
-        static System.Reflection.MethodBase TargetMethod() => AccessTools.GetDeclaredMethods(typeof(ExplosionManager))
+        static MethodBase TargetMethod() => AccessTools.GetDeclaredMethods(typeof(ExplosionManager))
             .First(m => m.Name.StartsWith("RpcLogic___ObserverExplode"));
         static void Prefix(Item __0) { Current = __0; }
         /// <summary>
@@ -330,7 +333,7 @@ namespace DynamiteUpgrades
     [HarmonyPatch]
     internal static class ServerBuyBaitPatch
     {
-        static System.Reflection.MethodBase TargetMethod() => AccessTools.GetDeclaredMethods(typeof(Server))
+        static MethodBase TargetMethod() => AccessTools.GetDeclaredMethods(typeof(Server))
             .First(m => m.Name.StartsWith("RpcLogic___BuyBait"));
 
         static bool Prefix(Player __0, byte __1)
@@ -400,12 +403,12 @@ namespace DynamiteUpgrades
     // tier, and each material's original textures are kept to restore normal dynamite.
     internal static class Recolor
     {
-        static readonly System.Collections.Generic.Dictionary<(Texture, int), Texture2D> Cache =
-            new System.Collections.Generic.Dictionary<(Texture, int), Texture2D>();
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Material,
-            System.Collections.Generic.Dictionary<string, Texture>> Originals =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<Material,
-                System.Collections.Generic.Dictionary<string, Texture>>();
+        static readonly Dictionary<(Texture, int), Texture2D> Cache =
+            new Dictionary<(Texture, int), Texture2D>();
+        static readonly ConditionalWeakTable<Material,
+            Dictionary<string, Texture>> Originals =
+            new ConditionalWeakTable<Material,
+                Dictionary<string, Texture>>();
         static bool _loggedShader;
 
         public static void Apply(Renderer renderer, int tier)
@@ -425,17 +428,17 @@ namespace DynamiteUpgrades
             }
         }
 
-        static System.Collections.Generic.Dictionary<string, Texture> Capture(Material mat)
+        static Dictionary<string, Texture> Capture(Material mat)
         {
             if (!_loggedShader)
             {
                 _loggedShader = true;
                 var shader = mat.shader;
-                var names = System.Linq.Enumerable.Range(0, shader.GetPropertyCount())
+                var names = Enumerable.Range(0, shader.GetPropertyCount())
                     .Select(i => shader.GetPropertyName(i) + ":" + shader.GetPropertyType(i));
                 Plugin.Log.LogInfo($"Dynamite shader '{shader.name}' properties: {string.Join(", ", names)}");
             }
-            var textures = new System.Collections.Generic.Dictionary<string, Texture>();
+            var textures = new Dictionary<string, Texture>();
             foreach (var prop in mat.GetTexturePropertyNames())
             {
                 var tex = mat.GetTexture(prop);
@@ -498,8 +501,8 @@ namespace DynamiteUpgrades
     internal static class TintPatch
     {
         class Seen { public int Tier; }
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Explosive, Seen> Applied =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<Explosive, Seen>();
+        static readonly ConditionalWeakTable<Explosive, Seen> Applied =
+            new ConditionalWeakTable<Explosive, Seen>();
 
         static void Postfix(Explosive __instance)
         {
@@ -525,8 +528,8 @@ namespace DynamiteUpgrades
         /// Remembers slots that were tinted, so a slot that later shows normal dynamite or another
         /// item is restored.
         /// </summary>
-        static readonly System.Collections.Generic.HashSet<InventorySlot> Tinted =
-            new System.Collections.Generic.HashSet<InventorySlot>();
+        static readonly HashSet<InventorySlot> Tinted =
+            new HashSet<InventorySlot>();
 
         static void Refresh(InventorySlot slot, Item item)
         {
